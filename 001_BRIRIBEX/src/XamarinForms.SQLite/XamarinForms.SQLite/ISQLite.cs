@@ -1,0 +1,9 @@
+using SQLite;
+
+namespace XamarinForms.SQLite.SQLite
+{
+    public interface ISQLite
+    {
+        SQLiteConnection GetConnection();
+    }
+}

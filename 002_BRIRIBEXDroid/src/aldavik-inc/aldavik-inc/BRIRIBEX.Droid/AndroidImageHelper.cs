@@ -1,0 +1,16 @@
+using Java.IO;
+using Android.Graphics;
+using Android.Widget;
+using Android.Content.Res;
+using Android.Content;
+
+namespace BRIRIBEX.Droid
+{
+    class AndroidImageHelper
+    {
+        public AndroidImageHelper()
+        {
+
+        }
+    }
+}
