@@ -67,7 +67,7 @@ namespace BRIRIBEX
             image.WidthRequest = App.ScreenWidth;
             Console.Out.WriteLine(" <--- after " + name);
         }
-        async Task Logout_ClickedAsync(object sender, EventArgs e)
+        async void Logout_ClickedAsync(object sender, EventArgs e)
         {
 
             Boolean answer = await DisplayAlert(AppResources.logout, AppResources.logout1, AppResources.yes, AppResources.no);
