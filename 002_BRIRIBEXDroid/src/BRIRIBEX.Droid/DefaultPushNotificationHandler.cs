@@ -11,7 +11,6 @@ using Android.Graphics;
 using Android.Net;
 using Java.Util;
 using Java.Lang;
-using Java.Net;
 using Java.IO;
 using System.Net.Http;
 using System.IO;

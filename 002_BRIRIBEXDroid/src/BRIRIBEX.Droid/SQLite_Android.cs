@@ -5,10 +5,10 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using SQLite;
 using Environment = System.Environment;
+
+[assembly: Xamarin.Forms.Dependency(typeof(XamarinForms.SQLite.Droid.SQLite.SQLite_Android))]
 
 namespace XamarinForms.SQLite.Droid.SQLite
 {

@@ -1,6 +1,5 @@
 using Java.IO;
 using Android.Graphics;
-using Android.Widget;
 using Android.Content.Res;
 using Android.Content;
 
