@@ -143,14 +143,15 @@ namespace Plugin.FirebasePushNotification
             Current.OnNotificationOpened?.Invoke(Current, new FirebasePushNotificationResponseEventArgs(intent.Extras, null));
         }
 
-        public static void IssueToken()
+        public static string IssueToken()
         {
             var file = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), "firebase-token");
             if (File.Exists(file))
-                return;
+                return null;
             var token = Guid.NewGuid().ToString("N");
             File.WriteAllText(file, token);
             Current.OnTokenRefresh?.Invoke(Current, new FirebasePushNotificationTokenEventArgs(token));
+            return token;
         }
 
         public static void Receive(IDictionary<string, object> data)

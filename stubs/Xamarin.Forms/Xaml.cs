@@ -133,6 +133,8 @@ namespace Xamarin.Forms.Xaml
 
         static object Convert(string value, Type type)
         {
+            if (type.IsAssignableFrom(typeof(string)))
+                return value;
             if (type.IsEnum)
                 return Enum.Parse(type, value);
             var conversion = type.GetMethod("op_Implicit", new[] { typeof(string) });

@@ -119,7 +119,7 @@ namespace BRIRIBEX
         {
             if (Application.Current.Properties.ContainsKey("Username"))
             {
-                Value += Application.Current.Properties["Username"]; ;
+                Value = Application.Current.Properties["Username"] as string; ;
             }
             if (Value == "" || Value == null)
             {

@@ -73,6 +73,7 @@ namespace BRIRIBEX
                             username = EntryUsername.Text,
 
                         });
+                        Application.Current.Properties["Username"] = username;
                         Application.Current.MainPage = new NavigationPage(new view());
 
                     }
