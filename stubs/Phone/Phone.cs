@@ -111,7 +111,7 @@ public class Phone
         return screen.ToString();
     }
 
-    IEnumerable<View> Views() => Views((Shown as ContentPage)?.Content);
+    public IEnumerable<View> Views() => Views((Shown as ContentPage)?.Content);
 
     static IEnumerable<View> Views(View view) => view == null ? Enumerable.Empty<View>() : new[] { view }.Concat((view as Layout)?.Children.SelectMany(Views) ?? Enumerable.Empty<View>());
 
