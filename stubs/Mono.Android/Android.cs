@@ -75,7 +75,7 @@ namespace Android.Content
 
         public string PackageName => GetType().Assembly.GetName().Name;
 
-        public object GetSystemService(string name) => name == NotificationService ? ((Android.App.Application)Android.App.Application.Context).Notifications : null;
+        public object GetSystemService(string name) => name == NotificationService ? Android.App.Application.Current.Notifications : null;
     }
 
     [Flags]
@@ -186,10 +186,11 @@ namespace Android.App
 
         public Application(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
         {
-            Context = this;
+            Current = this;
         }
 
-        public static Context Context { get; private set; }
+        public static Context Context => Current;
+        internal static Application Current { get; private set; }
         public NotificationManager Notifications { get; } = new NotificationManager();
         public IList<string> GrantedPermissions { get; } = new List<string>();
 
@@ -244,7 +245,7 @@ namespace Android.App
 
         protected virtual void OnNewIntent(Intent intent) { }
 
-        void Dispatch(Action<Application.IActivityLifecycleCallbacks> call) => ((Application)Application.Context).Dispatch(call);
+        void Dispatch(Action<Application.IActivityLifecycleCallbacks> call) => Application.Current.Dispatch(call);
     }
 
     [Flags]

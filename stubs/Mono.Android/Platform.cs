@@ -42,7 +42,7 @@ namespace Android.Support.V4.App
         public static void RequestPermissions(Activity activity, string[] permissions, int requestCode)
         {
             foreach (var permission in permissions)
-                ((Android.App.Application)Android.App.Application.Context).GrantedPermissions.Add(permission);
+                Android.App.Application.Current.GrantedPermissions.Add(permission);
         }
     }
 }
@@ -52,7 +52,7 @@ namespace Android.Support.V4.Content
     public static class ContextCompat
     {
         public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) =>
-            ((Android.App.Application)Android.App.Application.Context).GrantedPermissions.Contains(permission) ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied;
+            Android.App.Application.Current.GrantedPermissions.Contains(permission) ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied;
     }
 }
 
