@@ -42,7 +42,10 @@ namespace Xamarin.Forms.Xaml
             {
                 var root = XDocument.Load(assembly.GetManifestResourceStream(name)).Root;
                 if ((string)root.Attribute(x + "Class") == callingType.FullName)
+                {
                     Build(root, view, view, assembly);
+                    break;
+                }
             }
             return view;
         }
