@@ -272,11 +272,17 @@ namespace Android.App
     {
         public IList<Notification> Posted { get; } = new List<Notification>();
 
-        public void Notify(int id, Notification notification) => Posted.Add(notification);
+        public void Notify(int id, Notification notification)
+        {
+            Posted.Remove(Posted.FirstOrDefault(n => n.Id == id));
+            notification.Id = id;
+            Posted.Add(notification);
+        }
     }
 
     public class Notification
     {
+        public int Id { get; internal set; }
         public int SmallIcon { get; private set; }
         public string Title { get; private set; }
         public string Text { get; private set; }

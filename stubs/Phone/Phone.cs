@@ -12,7 +12,8 @@ using Application = Xamarin.Forms.Application;
 public class Phone
 {
     readonly List<string> events = new List<string>();
-    int notificationsShown, permissionsShown;
+    readonly HashSet<Notification> notificationsShown = new HashSet<Notification>();
+    int permissionsShown;
     MainApplication application;
     MainActivity activity;
 
@@ -99,13 +100,13 @@ public class Phone
         }
         if (Application.Current.Alert is Alert alert)
             screen.Append($"  alert: {alert.Title} / {alert.Message} [{alert.Accept}] [{alert.Cancel}]\n");
-        foreach (var notification in Notifications.Skip(notificationsShown))
-            screen.Append($"notification: {notification.Title}: {notification.Text} {((notification.Styled as Notification.BigPictureStyle)?.Picture?.Path)}\n");
+        foreach (var notification in Notifications.Except(notificationsShown))
+            screen.Append($"notification {notification.Id}: {notification.Title}: {notification.Text} {((notification.Styled as Notification.BigPictureStyle)?.Picture?.Path)}\n");
         foreach (var permission in application.GrantedPermissions.Skip(permissionsShown))
             screen.Append($"permission granted: {permission}\n");
         foreach (var e in events)
             screen.Append(e + "\n");
-        notificationsShown = Notifications.Count;
+        notificationsShown.UnionWith(Notifications);
         permissionsShown = application.GrantedPermissions.Count;
         events.Clear();
         return screen.ToString();

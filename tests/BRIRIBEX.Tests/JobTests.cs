@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using Android.App;
 using BRIRIBEX;
 using BRIRIBEX.Droid;
@@ -35,8 +37,27 @@ public class JobTests
 
     SQLiteConnection Database => new SQLiteConnection(Path.Combine(storage, "Documents", "MySQLiteDB.db3"));
     List<string> Logins => Database.Table<login_01>().Select(l => l.username).ToList();
-    string Token => Database.Table<token_01>().Single().Token;
+    List<string> Tokens => Database.Table<token_01>().Select(t => t.Token).ToList();
+    string Token => Tokens.Single();
     static string ServerLog => File.ReadAllText(Environment.GetEnvironmentVariable("SOS_LOG"));
+
+    static void Offline(Action action)
+    {
+        var proxy = HttpClient.DefaultProxy;
+        var closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        var address = "http://" + closed.LocalEndpoint;
+        closed.Stop();
+        HttpClient.DefaultProxy = new WebProxy(address);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            HttpClient.DefaultProxy = proxy;
+        }
+    }
 
     [Fact]
     public void FirstStartShowsLogin2WithLocalizedTextsAndCreatesTables()
@@ -69,6 +90,8 @@ public class JobTests
     [Fact]
     public void SignInRegistersTheTokenAndShowsView()
     {
+        Offline(() => SignIn("ALICE"));
+        Assert.IsType<login2>(Application.Current.ShownPage);
         var phone = SignIn("ALICE");
         Assert.IsType<view>(phone.Shown);
         Assert.Equal(new[] { "ALICE" }, Logins);
@@ -81,7 +104,7 @@ public class JobTests
     {
         var phone = SignIn("alice", "wrong");
         Assert.Equal("Username or Password is Incorrect", Application.Current.Alert.Message);
-        Assert.Contains("new.php?userid=ALICE&pwd=wrong  -> 401", ServerLog);
+        Assert.Contains("GET https://sos-alerts.example/SOS/i/new.php?userid=ALICE&pwd=wrong  -> 401", ServerLog);
         phone.Tap("Okay");
         Assert.Null(Application.Current.Alert);
         Assert.IsType<login2>(phone.Shown);
@@ -102,6 +125,9 @@ public class JobTests
         var phone = SignIn("ALICE");
         Assert.Equal("ALICE", phone.Shown.Title);
         Assert.Equal("http://media-host.example/users/ALICE/01.jpg", phone.Views().OfType<Image>().Single().Source.ToString());
+        phone.Pause();
+        Offline(phone.Resume);
+        Assert.Equal("http://media-host.example/SOS/users/default.jpg", phone.Views().OfType<Image>().Single().Source.ToString());
     }
 
     [Fact]
@@ -112,8 +138,10 @@ public class JobTests
     }
 
     [Fact]
-    public void LogoutYesDeletesTokenAndShowsLogin2()
+    public void LogoutYesDeletesTheLastTokenAndShowsLogin2()
     {
+        Start();
+        File.Delete(Path.Combine(storage, "firebase-token"));
         var phone = SignIn("ALICE");
         phone.Tap("Logout");
         var alert = Application.Current.Alert;
@@ -121,16 +149,20 @@ public class JobTests
         phone.Tap("Yes");
         Assert.IsType<login2>(phone.Shown);
         Assert.Empty(Logins);
-        Assert.Contains($"deletetoken.php userid=ALICE&token={Token} -> 200", ServerLog);
+        Assert.Contains($"deletetoken.php userid=ALICE&token={Tokens.Last()} -> 200", ServerLog);
     }
 
     [Fact]
-    public void LogoutNoStaysOnView()
+    public void LogoutNoStaysOnViewAndOfflineYesKeepsTheLogin()
     {
         var phone = SignIn("ALICE");
         phone.Tap("Logout");
         phone.Tap("No");
         Assert.IsType<view>(phone.Shown);
+        Assert.Equal(new[] { "ALICE" }, Logins);
+        phone.Tap("Logout");
+        Offline(() => phone.Tap("Yes"));
+        Assert.IsType<login2>(phone.Shown);
         Assert.Equal(new[] { "ALICE" }, Logins);
     }
 
@@ -163,6 +195,8 @@ public class JobTests
         Assert.Equal(new HttpClient().GetByteArrayAsync(url).Result, File.ReadAllBytes(picture.Path));
         phone.Open();
         Assert.Contains("intent delivered to BRIRIBEX.Droid.MainActivity", phone.Screen());
+        phone.Push(new Dictionary<string, object> { ["title"] = "Door", ["text"] = "Again", ["img_url"] = "http://media-host.example/users/BOB/01.jpg" });
+        Assert.Equal(new[] { "Ring", "Again" }, phone.Notifications.Select(n => n.Text));
     }
 
     [Fact]
@@ -193,13 +227,16 @@ public class JobTests
     [Fact]
     public void LoginPageSignsInAgainstSosService()
     {
+        Start();
+        File.Delete(Path.Combine(storage, "firebase-token"));
         var phone = Start();
         Application.Current.MainPage = new login();
         Assert.All(phone.Views().OfType<Image>(), image => Assert.NotNull(((StreamImageSource)image.Source).Stream()));
         phone.Type("EntryUsername", "alice");
         phone.Type("EntryPassword", "secret");
         phone.Tap("Login");
-        Assert.Contains($"https://sos-service.example/SOS/i/device.php userid=ALICE&token={Token} -> 200", ServerLog);
+        Assert.Contains("GET https://sos-service.example/SOS/i/new.php?userid=ALICE&pwd=secret  -> 200", ServerLog);
+        Assert.Contains($"https://sos-service.example/SOS/i/device.php userid=ALICE&token={Tokens.Last()} -> 200", ServerLog);
         Assert.Equal("ALICE", Application.Current.Properties["Username"]);
     }
 }

@@ -40,9 +40,16 @@ namespace BRIRIBEX
             var client = new HttpClient();
             var uri = new Uri(string.Format("http://media-host.example/users/" + name + "/01.jpg"));
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            var response = await client.GetAsync(uri);
+            HttpResponseMessage response = null;
+            try
+            {
+                response = await client.GetAsync(uri);
+            }
+            catch (Exception)
+            {
+            }
             
-            if (response.StatusCode == System.Net.HttpStatusCode.OK)
+            if (response?.StatusCode == System.Net.HttpStatusCode.OK)
             {
                 Console.WriteLine("Goooooood");
                 image.Source = new UriImageSource
@@ -74,7 +81,7 @@ namespace BRIRIBEX
            if (answer == true)
             {
                 List<XamarinForms.SQLite.login_01> account = _sqLiteConnection.Table<XamarinForms.SQLite.login_01>().ToList<XamarinForms.SQLite.login_01>();
-                TokenDel();
+                await TokenDel();
                 Application.Current.Properties["Username"] = value;
                 value += account.LastOrDefault().username;
                 Application.Current.SavePropertiesAsync();
@@ -84,12 +91,12 @@ namespace BRIRIBEX
 
         }
 
-        void TokenDel()
+        async Task TokenDel()
         {
             List<XamarinForms.SQLite.login_01> account = _sqLiteConnection.Table<XamarinForms.SQLite.login_01>().ToList<XamarinForms.SQLite.login_01>();
             List<XamarinForms.SQLite.token_01> account2 = _sqLiteConnection.Table<XamarinForms.SQLite.token_01>().ToList<XamarinForms.SQLite.token_01>();
             name = account.LastOrDefault().username;
-            Token = account2.FirstOrDefault().Token;
+            Token = account2.LastOrDefault().Token;
             var formVariables = new FormUrlEncodedContent(new List<KeyValuePair<string, string>>
                {
                     new KeyValuePair<string, string>("userid", name),
@@ -100,9 +107,16 @@ namespace BRIRIBEX
             {
                 BaseAddress = new Uri("https://media-host.example")
             };
-            var result = httpClient.PostAsync("/SOS/i/deletetoken.php", formVariables).Result;
+            HttpResponseMessage result = null;
+            try
+            {
+                result = await httpClient.PostAsync("/SOS/i/deletetoken.php", formVariables);
+            }
+            catch (Exception)
+            {
+            }
 
-            if (result.IsSuccessStatusCode)
+            if (result?.IsSuccessStatusCode == true)
             {
                 _sqLiteConnection.DeleteAll<XamarinForms.SQLite.login_01>();
             }

@@ -148,7 +148,6 @@ namespace BRIRIBEX.Droid
 
             try
             {
-                int inc = 0;
                 var context = global::Android.App.Application.Context;
                 var intent = new Intent(context, typeof(MainActivity));
                 intent.AddFlags(ActivityFlags.ClearTop);
@@ -220,7 +219,8 @@ namespace BRIRIBEX.Droid
 
             catch (System.Exception ex)
             {
-
+                if (img_path != null)
+                    noti(title, text, null);
             }
         }
 

@@ -60,7 +60,7 @@ namespace BRIRIBEX.Droid
             {
                 MainActivity.status = "foreground";
             }
-            else
+            else if (CrossCurrentActivity.Current.Activity == activity)
             {
                 MainActivity.status = "background";
             }
@@ -90,7 +90,8 @@ namespace BRIRIBEX.Droid
 
         public void OnActivityStopped(Activity activity)
         {
-            MainActivity.status = "background";
+            if (CrossCurrentActivity.Current.Activity == activity)
+                MainActivity.status = "background";
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinForms.SQLite;
@@ -52,7 +53,7 @@ namespace BRIRIBEX
 
 
                     var client = new HttpClient();
-                    var uri = new Uri(string.Format("http://sos-service.example/SOS/i/new.php?userid=" + Uri.EscapeDataString(username) + "&pwd=" + Uri.EscapeDataString(pwds ?? "")));
+                    var uri = new Uri(string.Format("https://sos-service.example/SOS/i/new.php?userid=" + Uri.EscapeDataString(username) + "&pwd=" + Uri.EscapeDataString(pwds ?? "")));
                     client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                     client.DefaultRequestHeaders.Add("Host", "sos-service.example");
                     client.DefaultRequestHeaders.Add("Connection", "keep-alive");
@@ -65,7 +66,7 @@ namespace BRIRIBEX
 
                     if (response.StatusCode == System.Net.HttpStatusCode.OK)
                     {
-                        Post(tkn.FirstOrDefault().Token);
+                        await Post(tkn.LastOrDefault().Token);
                         Application.Current.Properties["Username"] = username;
 
                         return;
@@ -88,7 +89,7 @@ namespace BRIRIBEX
                 ex.ToString();
             }
         }
-        public void Post(string t)
+        public async Task Post(string t)
         {
             Token = t;
             var httpContent = new FormUrlEncodedContent(new[]
@@ -102,9 +103,9 @@ namespace BRIRIBEX
                 BaseAddress = new Uri("https://sos-service.example")
             };
 
-            var response = client.PostAsync("/SOS/i/device.php", httpContent);
-            var result1 = (response.Result.IsSuccessStatusCode == true) ?
-                          response.Result.StatusCode : response.Result.StatusCode;
+            var response = await client.PostAsync("/SOS/i/device.php", httpContent);
+            var result1 = (response.IsSuccessStatusCode == true) ?
+                          response.StatusCode : response.StatusCode;
 
         }
 

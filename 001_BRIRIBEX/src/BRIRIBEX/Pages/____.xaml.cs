@@ -8,6 +8,7 @@ using BRIRIBEX.Helpers;
 using Plugin.DeviceInfo;
 using System.Net.Http;
 using System.Net;
+using System.Threading.Tasks;
 
 namespace BRIRIBEX
 {
@@ -26,7 +27,7 @@ namespace BRIRIBEX
             _sqLiteConnection = DependencyService.Get<XamarinForms.SQLite.SQLite.ISQLite>().GetConnection();
 
         }
-        private void loginButton_Clicked(object sender, System.EventArgs e)
+        private async void loginButton_Clicked(object sender, System.EventArgs e)
         {
             username = (EntryUsername.Text ?? "").ToUpper();
             Check();
@@ -40,7 +41,13 @@ namespace BRIRIBEX
 
             HttpClient httpClient = new HttpClient();
             httpClient.BaseAddress = new Uri("https://sos-alerts.example");
-            var result1 = httpClient.PostAsync("/SOS/i/check.php", content).Result;
+            try
+            {
+                var result1 = await httpClient.PostAsync("/SOS/i/check.php", content);
+            }
+            catch (Exception)
+            {
+            }
 
         }
 
@@ -55,7 +62,7 @@ namespace BRIRIBEX
                 {
                     var pwd = EntryPassword.Text;
                     HttpClient cli = new HttpClient();
-                    Uri uri = new Uri(string.Format("http://sos-alerts.example/SOS/i/new.php?userid="+Uri.EscapeDataString(username ?? "")+"&pwd="+Uri.EscapeDataString(pwd ?? "")));
+                    Uri uri = new Uri(string.Format("https://sos-alerts.example/SOS/i/new.php?userid="+Uri.EscapeDataString(username ?? "")+"&pwd="+Uri.EscapeDataString(pwd ?? "")));
                     cli.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                     cli.DefaultRequestHeaders.Add("Host", "sos-alerts.example");
                     cli.DefaultRequestHeaders.Add("Connection", "keep-alive");
@@ -67,7 +74,7 @@ namespace BRIRIBEX
 
                     if (response.StatusCode == HttpStatusCode.OK)
                     {
-                        Post(tkn.LastOrDefault().Token.ToString());
+                        await Post(tkn.LastOrDefault().Token.ToString());
                         _sqLiteConnection.Insert(new XamarinForms.SQLite.login_01
                         {
                             username = EntryUsername.Text,
@@ -93,7 +100,7 @@ namespace BRIRIBEX
 
         }
 
-        public void Post(string t)
+        public async Task Post(string t)
         {
             Token = t;
             version = CrossDeviceInfo.Current.Platform.ToString();
@@ -108,7 +115,7 @@ namespace BRIRIBEX
 
             HttpClient httpClient = new HttpClient();
             httpClient.BaseAddress = new Uri("https://sos-alerts.example");
-            var result1 = httpClient.PostAsync("/SOS/i/device.php", content).Result.IsSuccessStatusCode;
+            var result1 = (await httpClient.PostAsync("/SOS/i/device.php", content)).IsSuccessStatusCode;
         }
 
         void Notification()
