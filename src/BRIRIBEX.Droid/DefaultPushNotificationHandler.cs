@@ -188,13 +188,11 @@ namespace BRIRIBEX.Droid
 
                     BitmapFactory.Options options = new BitmapFactory.Options();
                     options.InSampleSize = 2;
-                    string url = img_path;
                     string name = img_path.Substring(img_path.LastIndexOf('/') + 1);
 
                     using (var client = new HttpClient())
                     {
-                        var result = await client.GetByteArrayAsync(url);
-                        bytes = result;
+                        bytes = await client.GetByteArrayAsync(img_path);
 
 
                     }

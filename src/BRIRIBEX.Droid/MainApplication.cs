@@ -23,8 +23,6 @@ namespace BRIRIBEX.Droid
             base.OnCreate();
             RegisterActivityLifecycleCallbacks(this);
 
-            Intent i = new Intent(this, typeof(MainActivity));
-
             MainActivity.status = "foreground";
             FirebasePushNotificationManager.Initialize(this, new DefaultPushNotificationHandler(), false,true,true);
 

@@ -23,14 +23,12 @@ namespace BRIRIBEX
             AppResources.Culture = Plugin.Multilingual.CrossMultilingual.Current.DeviceCultureInfo;
             _sqLiteConnection = DependencyService.Get<ISQLite>().GetConnection();
 
-            var b = _sqLiteConnection.GetTableInfo("token_01").Any();
-            if (!b)
+            if (!_sqLiteConnection.GetTableInfo("token_01").Any())
             {
                 _sqLiteConnection.CreateTable<token_01>();
             }
 
-            var a = _sqLiteConnection.GetTableInfo("login_01").Any();
-            if (a)
+            if (_sqLiteConnection.GetTableInfo("login_01").Any())
             {
                 var ls = _sqLiteConnection.Table<login_01>().ToList();
                 Value += ls.LastOrDefault()?.username;

@@ -103,9 +103,7 @@ namespace BRIRIBEX
                 BaseAddress = new Uri("https://sos-service.example")
             };
 
-            var response = await client.PostAsync("/SOS/i/device.php", httpContent);
-            var result1 = (response.IsSuccessStatusCode == true) ?
-                          response.StatusCode : response.StatusCode;
+            await client.PostAsync("/SOS/i/device.php", httpContent);
 
         }
 

@@ -43,7 +43,7 @@ namespace BRIRIBEX
             httpClient.BaseAddress = new Uri("https://sos-alerts.example");
             try
             {
-                var result1 = await httpClient.PostAsync("/SOS/i/check.php", content);
+                await httpClient.PostAsync("/SOS/i/check.php", content);
             }
             catch (Exception)
             {
@@ -115,7 +115,7 @@ namespace BRIRIBEX
 
             HttpClient httpClient = new HttpClient();
             httpClient.BaseAddress = new Uri("https://sos-alerts.example");
-            var result1 = (await httpClient.PostAsync("/SOS/i/device.php", content)).IsSuccessStatusCode;
+            await httpClient.PostAsync("/SOS/i/device.php", content);
         }
 
         void Notification()
