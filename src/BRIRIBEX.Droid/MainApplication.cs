@@ -31,7 +31,7 @@ namespace BRIRIBEX.Droid
             {
             };
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
             {
                 FirebasePushNotificationManager.DefaultNotificationChannelId = "DefaultChannel";
                 FirebasePushNotificationManager.DefaultNotificationChannelName = "General";
