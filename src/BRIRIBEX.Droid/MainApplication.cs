@@ -13,8 +13,8 @@ namespace BRIRIBEX.Droid
     public class MainApplication : Application,
     Application.IActivityLifecycleCallbacks
     {
-        public MainApplication(IntPtr handle, JniHandleOwnership transer)
-          : base(handle, transer)
+        public MainApplication(IntPtr handle, JniHandleOwnership transfer)
+          : base(handle, transfer)
         {
         }
 

@@ -94,9 +94,9 @@ namespace BRIRIBEX
         async Task TokenDel()
         {
             List<XamarinForms.SQLite.login_01> account = _sqLiteConnection.Table<XamarinForms.SQLite.login_01>().ToList<XamarinForms.SQLite.login_01>();
-            List<XamarinForms.SQLite.token_01> account2 = _sqLiteConnection.Table<XamarinForms.SQLite.token_01>().ToList<XamarinForms.SQLite.token_01>();
+            List<XamarinForms.SQLite.token_01> tokens = _sqLiteConnection.Table<XamarinForms.SQLite.token_01>().ToList<XamarinForms.SQLite.token_01>();
             name = account.LastOrDefault().username;
-            Token = account2.LastOrDefault().Token;
+            Token = tokens.LastOrDefault().Token;
             var formVariables = new FormUrlEncodedContent(new List<KeyValuePair<string, string>>
                {
                     new KeyValuePair<string, string>("userid", name),
