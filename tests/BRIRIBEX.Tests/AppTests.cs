@@ -13,7 +13,7 @@ using Application = Xamarin.Forms.Application;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class AppTests
 {
     string storage = Directory.CreateTempSubdirectory("phone").FullName;
 
